@@ -65,10 +65,10 @@ namespace ObleZa.SilentHunter5
 		{
 			needlebearing = Menu.GuiDials.GetValue(GuiDialsWrapper.DialTypes.HYDROPHONE);
 			
-			// Needle readings of 10 degrees or less are shifted up by 360, matching the same shift
-			// on contact bearings. This keeps the plus or minus 10 degree window from splitting
-			// across 0/360. For example, a needle at 5 becomes 365, and a contact at 3 becomes 363
-			// with window 353 to 373, so it matches.
+			// Needle readings of 10 degrees or less are shifted up by 360, and contact bearings more
+			// than 180 degrees below the needle are shifted the same way. This keeps the plus or minus
+			// 10 degree window from splitting across 0/360. For example, a needle at 5 becomes 365, and
+			// a contact at 3 becomes 363 with window 353 to 373, so it matches.
 			if (needlebearing <= bandwidth)
 			{
 				needlebearing += 360.0f;
@@ -101,9 +101,9 @@ namespace ObleZa.SilentHunter5
 						contactbearing += 360.0f;
 					}
 
-					// Contact bearings are shifted into the same 360 to 370 band as the needle, so
-					// both sides of the comparison use one frame.
-					if (contactbearing <= bandwidth)
+					// Contact bearings more than 180 degrees below the needle are shifted up by 360,
+					// so both sides of the comparison use one frame.
+					if (contactbearing < needlebearing - 180.0f)
 					{
 						contactbearing += 360.0f;
 					}
@@ -202,7 +202,7 @@ namespace ObleZa.SilentHunter5
 								contactbearing += 360.0f;
 							}
 		
-							if (contactbearing <= bandwidth)
+							if (contactbearing < needlebearing - 180.0f)
 							{
 								contactbearing += 360.0f;
 							}

@@ -58,6 +58,9 @@ public class TeldaZaTests
 	[InlineData(0, 100, 90, false)]
 	[InlineData(0, 5, 358, true)]
 	[InlineData(0, 355, 8, false)]
+	[InlineData(0, 15, 8, true)]
+	[InlineData(0, 12, 10, true)]
+	[InlineData(0, 10, 12, true)]
 	public void ContactCheckUsesAStrictWindowAroundTheNeedle(float heading, float needle, float bearing, bool expected)
 	{
 		TeldaZa teldaza = Build(heading, needle, 2, Contact(6000, bearing + 140), Contact(2000, bearing));
