@@ -23,14 +23,14 @@ namespace ObleZa.SilentHunter5
 		float numberofdistances;
 		float needlebearing;
 		float contactbearing;
+		float needlecontactbearing;
 		float rangetocontact;
 		float subheading;
 		
 		/// <summary>
-		/// The seed uses only the high bits of the tick count, so instances created close together
-		/// can share a sequence.
+		/// The seed keeps the low, fast-changing bits of the tick count.
 		/// </summary>
-		Random rndnumgen = new Random((int)(DateTime.Now.Ticks >> 32));
+		Random rndnumgen = new Random((int)DateTime.Now.Ticks);
 
 		float estimatedrange = -1;
 		
@@ -214,22 +214,23 @@ namespace ObleZa.SilentHunter5
 							{
 								numberofdistances += 1.0f;
 								estimatedrange += rangetocontact;
+								needlecontactbearing = contactbearing;
 							}
 						}
 					}
 				}					
-				// Next has an exclusive upper bound, so the random error spans -25% to +24%.
+				// Next has an exclusive upper bound, hence the + 1: the random error spans -25% to +25%.
 				// Morale at 60% adds 0.4 × 0.15 = 6%.
 				if (numberofdistances > 0.0f)
 				{
 					//Take average range of all contacts within bandwidth
 					estimatedrange /= numberofdistances;
 					
-					//Now make hydrophone estimated range less accurate the further the bearing is from the exact bearing
-					estimatedrange += Math.Abs(needlebearing - contactbearing) / bandwidth * (estimatedrange * bearingerror);
+					//Now make hydrophone estimated range less accurate the further the bearing of the contact under the needle is from the exact bearing
+					estimatedrange += Math.Abs(needlebearing - needlecontactbearing) / bandwidth * (estimatedrange * bearingerror);
 					
 					//Now add or subtract a % up to <randomerrorvalue>
-					estimatedrange += ((float)rndnumgen.Next(0 - randomerrorvalue, randomerrorvalue)) / 100.0f * estimatedrange;
+					estimatedrange += ((float)rndnumgen.Next(0 - randomerrorvalue, randomerrorvalue + 1)) / 100.0f * estimatedrange;
 					
 					// Morale affects estimated range
 					estimatedrange += (1.0f - sonarman.GetMoralePercent()) * (estimatedrange * moraleerror);

@@ -114,4 +114,10 @@ public class TeldaZaTests
 	{
 		Assert.All(Estimates(Build(0, 90, 2, Contact(1000, 90), Contact(3000, 90))), e => Assert.InRange(e, 1500, 2500));
 	}
+
+	[Fact]
+	public void BearingErrorUsesTheContactUnderTheNeedle()
+	{
+		Assert.All(Estimates(Build(0, 90, 2, Contact(2000, 90), Contact(3000, 200))), e => Assert.InRange(e, 1500, 2500));
+	}
 }
