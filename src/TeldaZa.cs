@@ -226,7 +226,7 @@ namespace ObleZa.SilentHunter5
 					//Take average range of all contacts within bandwidth
 					estimatedrange /= numberofdistances;
 					
-					//Now make hydrophone estimated range less accurate the further the bearing of the contact under the needle is from the exact bearing
+					//Now make hydrophone estimated range less accurate the further the bearing is from the exact bearing
 					estimatedrange += Math.Abs(needlebearing - needlecontactbearing) / bandwidth * (estimatedrange * bearingerror);
 					
 					//Now add or subtract a % up to <randomerrorvalue>

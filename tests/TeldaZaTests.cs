@@ -47,7 +47,6 @@ public class TeldaZaTests
 		sonarman.ObjectName = "RR_DIESEL";
 		TeldaZa teldaza = Build(0, 90, 2, Contact(2000, 90));
 		Assert.Throws<NullReferenceException>(() => teldaza.GetContactEstimatedRange());
-		teldaza.Destroy();
 	}
 
 	[Theory]
