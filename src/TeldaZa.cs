@@ -223,8 +223,8 @@ namespace ObleZa.SilentHunter5
 				// Morale at 60% adds 0.4 × 0.15 = 6%.
 				if (numberofdistances > 0.0f)
 				{
-					//Take average range of all contacts within bandwidth
-					estimatedrange /= numberofdistances;
+					//Take average range of all contacts within bandwidth; the sum started at the -1 that refusals return
+					estimatedrange = (estimatedrange + 1.0f) / numberofdistances;
 					
 					//Now make hydrophone estimated range less accurate the further the bearing is from the exact bearing
 					estimatedrange += Math.Abs(needlebearing - needlecontactbearing) / bandwidth * (estimatedrange * bearingerror);
