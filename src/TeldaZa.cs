@@ -230,7 +230,7 @@ namespace ObleZa.SilentHunter5
 					estimatedrange += Math.Abs(needlebearing - needlecontactbearing) / bandwidth * (estimatedrange * bearingerror);
 					
 					//Now add or subtract a % up to <randomerrorvalue>
-					estimatedrange += ((float)rndnumgen.Next(0 - randomerrorvalue, randomerrorvalue + 1)) / 100.0f * estimatedrange;
+					estimatedrange += rndnumgen.Next(0 - randomerrorvalue, randomerrorvalue + 1) / 100.0f * estimatedrange;
 					
 					// Morale affects estimated range
 					estimatedrange += (1.0f - sonarman.GetMoralePercent()) * (estimatedrange * moraleerror);
