@@ -219,8 +219,6 @@ namespace ObleZa.SilentHunter5
 						}
 					}
 				}					
-				// Next has an exclusive upper bound, hence the + 1: the random error spans -25% to +25%.
-				// Morale at 60% adds 0.4 × 0.15 = 6%.
 				if (numberofdistances > 0.0f)
 				{
 					//Take average range of all contacts within bandwidth; the sum started at the -1 that refusals return
@@ -230,9 +228,11 @@ namespace ObleZa.SilentHunter5
 					estimatedrange += Math.Abs(needlebearing - needlecontactbearing) / bandwidth * (estimatedrange * bearingerror);
 					
 					//Now add or subtract a % up to <randomerrorvalue>
+					// Next has an exclusive upper bound, hence the + 1: the random error spans -25% to +25%.
 					estimatedrange += rndnumgen.Next(0 - randomerrorvalue, randomerrorvalue + 1) / 100.0f * estimatedrange;
 					
 					// Morale affects estimated range
+					// Morale at 60% adds 0.4 × 0.15 = 6%.
 					estimatedrange += (1.0f - sonarman.GetMoralePercent()) * (estimatedrange * moraleerror);
 					
 					//Now round to nearest 50 or 100 meters.
